@@ -159,33 +159,13 @@ namespace MegaCrit.Sts2.Core.Commands
         private bool _playAnimOnce;
         private string? _attackerAnim;
 
-        public AttackCommand WithHitCount(int hitCount)
-        {
-            _hitCount = hitCount;
-            return this;
-        }
-
-        public AttackCommand FromMonster(MonsterModel monster)
-        {
-            _attacker = monster.Creature;
-            return this;
-        }
-
-        public AttackCommand OnlyPlayAnimOnce()
-        {
-            _playAnimOnce = true;
-            return this;
-        }
-
-        public AttackCommand WithAttackerAnim(string trigger, float delay)
-        {
-            _attackerAnim = trigger;
-            return this;
-        }
+        public AttackCommand WithHitCount(int hitCount) { _hitCount = hitCount; return this; }
+        public AttackCommand FromMonster(MonsterModel monster) { _attacker = monster.Creature; return this; }
+        public AttackCommand OnlyPlayAnimOnce() { _playAnimOnce = true; return this; }
+        public AttackCommand WithAttackerAnim(string trigger, float delay) { _attackerAnim = trigger; return this; }
 
         // Sound and visual effects: nothing is played here.
         public AttackCommand WithAttackerFx(string? vfx, string? sfx) => this;
-
         public AttackCommand WithHitFx(string? vfx) => this;
 
         public async Task Execute(PlayerChoiceContext? choiceContext)

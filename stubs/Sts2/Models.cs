@@ -10,7 +10,6 @@ using MegaCrit.Sts2.Core.Entities.Powers;
 using MegaCrit.Sts2.Core.GameActions;
 using MegaCrit.Sts2.Core.HoverTips;
 using MegaCrit.Sts2.Core.Localization;
-using MegaCrit.Sts2.Core.Models;
 using MegaCrit.Sts2.Core.Models.Encounters;
 using MegaCrit.Sts2.Core.Models.Monsters;
 using MegaCrit.Sts2.Core.MonsterMoves;
@@ -126,29 +125,19 @@ namespace MegaCrit.Sts2.Core.Models
 // Debuffs the monsters apply; in the stand-in they change no damage.
 namespace MegaCrit.Sts2.Core.Models.Powers
 {
-    public sealed class FrailPower : PowerModel
+    public abstract class DebuffPower : PowerModel
     {
         public override PowerType Type => PowerType.Debuff;
         public override PowerStackType StackType => PowerStackType.Counter;
     }
 
-    public sealed class WeakPower : PowerModel
-    {
-        public override PowerType Type => PowerType.Debuff;
-        public override PowerStackType StackType => PowerStackType.Counter;
-    }
+    public sealed class FrailPower : DebuffPower;
 
-    public sealed class VulnerablePower : PowerModel
-    {
-        public override PowerType Type => PowerType.Debuff;
-        public override PowerStackType StackType => PowerStackType.Counter;
-    }
+    public sealed class WeakPower : DebuffPower;
 
-    public sealed class ConfusedPower : PowerModel
-    {
-        public override PowerType Type => PowerType.Debuff;
-        public override PowerStackType StackType => PowerStackType.Counter;
-    }
+    public sealed class VulnerablePower : DebuffPower;
+
+    public sealed class ConfusedPower : DebuffPower;
 }
 
 // The act's own encounter: one plain monster that stings every turn.
