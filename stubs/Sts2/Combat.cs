@@ -170,7 +170,7 @@ namespace MegaCrit.Sts2.Core.Commands
 
         public async Task Execute(PlayerChoiceContext? choiceContext)
         {
-            var attacker = _attacker ?? throw new InvalidOperationException("An attack needs its attacker");
+            var attacker = _attacker!;
             for (var hit = 0; hit < _hitCount; hit++)
             {
                 if (_attackerAnim != null && (hit == 0 || !_playAnimOnce))
