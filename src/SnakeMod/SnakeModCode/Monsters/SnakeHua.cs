@@ -50,12 +50,11 @@ public sealed class SnakeHua : CustomMonsterModel
 	public override async Task AfterAddedToRoom()
 	{
 		await base.AfterAddedToRoom();
-		// Starts with 3 stacks to match MalleablePower.BaseBlock, so the first reset before a turn
-		// is a no-op.
+		// Starts at MalleablePower.BaseBlock stacks, so the first reset before a turn is a no-op.
 		await PowerCmd.Apply<MalleablePower>(
 			new ThrowingPlayerChoiceContext(),
 			Creature,
-			3m,
+			MalleablePower.BaseBlock,
 			Creature,
 			null);
 	}

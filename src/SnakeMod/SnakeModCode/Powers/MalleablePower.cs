@@ -20,7 +20,7 @@ namespace SnakeMod.SnakeModCode.Powers;
 [CustomID("SNAKE_MOD-MALLEABLE_POWER")]
 public sealed class MalleablePower : CustomPowerModel
 {
-	private const decimal BaseBlock = 3m;
+	internal const decimal BaseBlock = 3m;
 	public override PowerType Type => PowerType.Buff;
 
 	public override PowerStackType StackType => PowerStackType.Counter;
