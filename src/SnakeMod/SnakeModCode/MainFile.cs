@@ -20,10 +20,9 @@ public partial class MainFile : Node
 	public static void Initialize()
 	{
 		var harmony = new Harmony(ModId);
-		var assembly = System.Reflection.Assembly.GetExecutingAssembly();
 		// Registers this assembly's Godot script classes so the ScriptPath-tagged node types
 		// resolve before any patch can touch them.
-		ScriptManagerBridge.LookupScriptsInAssembly(assembly);
+		ScriptManagerBridge.LookupScriptsInAssembly(System.Reflection.Assembly.GetExecutingAssembly());
 		// Each patch class is applied separately so one failing patch only logs an error and never
 		// stops the others or the hotfix.
 		ApplyPatch(harmony, typeof(SnakeHuaAct2EncounterPatch));
