@@ -134,7 +134,6 @@ public sealed class Snecko : CustomMonsterModel
         randomBranch.AddBranch(bite, 2, 60f);
         randomBranch.AddBranch(tailWhip, MoveRepeatType.CanRepeatForever, 40f);
 
-        // Snecko: Perplexing Glare applies Confused.
         states.Add(perplexingGlare);
         states.Add(tailWhip);
         states.Add(bite);
